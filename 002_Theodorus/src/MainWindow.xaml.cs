@@ -148,13 +148,20 @@ namespace Theodorus
                         }
                     }
                 }
+                catch (Exception e)
+                {
+                    // Open failed (no Data Source, or a folder that does not exist). The failure is
+                    // reported as an error for the whole query, which did not run.
+                    _htmlRenderer.AddError(queryString, e.Message);
+                    _textRenderer.AddError(queryString, e.Message);
+                }
                 finally
                 {
                     connection.Close();
                 }
             }
-            // The page is built only after the connection is disposed. It also shows when the Open
-            // call itself failed and no fragments were added.
+            // The page is built only after the connection is disposed. When the Open call itself
+            // failed, it shows that failure as its one error.
             Output.NavigateToString(_htmlRenderer.GetResults());
         }
 

@@ -2,6 +2,7 @@ using System;
 using System.Data.SQLite;
 using System.IO;
 using System.Reflection;
+using System.Runtime.Serialization.Formatters.Binary;
 using Xunit;
 
 namespace Theodorus.Tests
@@ -35,7 +36,8 @@ namespace Theodorus.Tests
             Assert.Equal("abc", Scalar("select Deserialize(Serialize('abc'))"));
             Assert.Equal("42", Scalar("select StringOfDeserialized(Serialize(42))"));
             Assert.Equal("hello hello hello", Scalar("select Decompress(Compress('hello hello hello'))"));
-            Assert.Equal(7L, Scalar("select Deserialize(Base64Decode(Base64Encode(7)))"));
+            Assert.Equal("aGVsbG8=", Scalar("select Base64Encode('hello')"));
+            Assert.Equal(new byte[] { 1, 2, 255 }, Scalar("select Base64Decode(Base64Encode(x'0102ff'))"));
             Assert.Equal("secret", Scalar("select Decrypt(Encrypt('secret', 'pw'), 'pw')"));
         }
 
@@ -48,9 +50,21 @@ namespace Theodorus.Tests
         }
 
         [Fact]
-        public void XPathJoinsTheMatchingNodes()
+        public void XPathJoinsTheMatchingNodesOrGivesItsValue()
         {
             Assert.Equal("<b>1</b>" + Environment.NewLine + "<b>2</b>", Scalar("select XPath('<a><b>1</b><b>2</b></a>', '/b')"));
+            Assert.Equal(2.0, Scalar("select XPath('<a><b>1</b><b>2</b></a>', 'count(/b)')"));
+        }
+
+        [Fact]
+        public void DeserializingMakesNoTypeButSQLiteValues()
+        {
+            using (var memoryStream = new MemoryStream())
+            {
+                new BinaryFormatter().Serialize(memoryStream, new Version(1, 2));
+                var hex = BitConverter.ToString(memoryStream.ToArray()).Replace("-", "");
+                Assert.Equal(DBNull.Value, Scalar("select StringOfDeserialized(x'" + hex + "')"));
+            }
         }
 
         [Theory]

@@ -5,6 +5,22 @@ using Xunit;
 
 namespace Theodorus.Tests
 {
+    public class SqlStatementsTests
+    {
+        [Fact]
+        public void SplitKeepsSemicolonsInsideLiteralsAndTriggers()
+        {
+            var statements = SqlStatements.Split(
+                "insert into t values ('a;b'); create trigger r after insert on t begin delete from u; end; select 1");
+            Assert.Equal(new[]
+            {
+                "insert into t values ('a;b')",
+                " create trigger r after insert on t begin delete from u; end",
+                " select 1"
+            }, statements);
+        }
+    }
+
     public class TextResultsRendererTests
     {
         [Fact]

@@ -1,12 +1,32 @@
 using System;
 using System.Data.SQLite;
 using System.Linq;
+using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
 using System.IO;
 
 namespace DefaultPlugin
 {
     #region 序列化与反序列化
+
+    /// <summary>
+    /// Lets the deserializing functions make only the value types that SQLite hands to a function
+    /// (integer, real, text and blob), so a blob from a database can't make any other type.
+    /// </summary>
+    internal sealed class SQLiteValueBinder : SerializationBinder
+    {
+        private static readonly Type[] _valueTypes = { typeof(long), typeof(double), typeof(string), typeof(byte[]) };
+
+        public override Type BindToType(string assemblyName, string typeName)
+        {
+            Type type = _valueTypes.FirstOrDefault(t => t.FullName == typeName);
+            if (type == null)
+            {
+                throw new SerializationException(typeName);
+            }
+            return type;
+        }
+    }
 
     [SQLiteFunction(Name = "Serialize", Arguments = 1, FuncType = FunctionType.Scalar)]
     public class Serialize : SQLiteFunction
@@ -42,7 +62,7 @@ namespace DefaultPlugin
             {
                 if (args[0] != null)
                 {
-                    BinaryFormatter binaryFormatter = new BinaryFormatter();
+                    BinaryFormatter binaryFormatter = new BinaryFormatter { Binder = new SQLiteValueBinder() };
                     using (MemoryStream memoryStream = new MemoryStream((byte[])args[0]))
                     {
                         return binaryFormatter.Deserialize(memoryStream);
@@ -66,7 +86,7 @@ namespace DefaultPlugin
             {
                 if (args[0] != null)
                 {
-                    BinaryFormatter binaryFormatter = new BinaryFormatter();
+                    BinaryFormatter binaryFormatter = new BinaryFormatter { Binder = new SQLiteValueBinder() };
                     using (MemoryStream memoryStream = new MemoryStream((byte[])args[0]))
                     {
                         return binaryFormatter.Deserialize(memoryStream).ToString();
@@ -96,7 +116,12 @@ namespace DefaultPlugin
                     System.Xml.Linq.XElement xElement = System.Xml.Linq.XElement.Parse((string)args[0]);
                     object evaluate = System.Xml.XPath.Extensions.XPathEvaluate(xElement, (string)args[1]);
                     var enumrator = evaluate as System.Collections.Generic.IEnumerable<object>;
-                    if (enumrator != null && enumrator.Count() > 0)
+                    if (enumrator == null)
+                    {
+                        // A number, text or boolean result.
+                        return evaluate;
+                    }
+                    if (enumrator.Count() > 0)
                     {
                         return enumrator.Select(item => item.ToString())
                             .Aggregate((a, b) => a + Environment.NewLine + b);
@@ -182,7 +207,7 @@ namespace DefaultPlugin
 
                         using (MemoryStream unzippedMemoryStream = new MemoryStream(unzippedData, 0, length))
                         {
-                            BinaryFormatter binaryFormatter = new BinaryFormatter();
+                            BinaryFormatter binaryFormatter = new BinaryFormatter { Binder = new SQLiteValueBinder() };
                             return binaryFormatter.Deserialize(unzippedMemoryStream);
                         }
                     }
@@ -209,12 +234,9 @@ namespace DefaultPlugin
             {
                 if (args[0] != null)
                 {
-                    using (MemoryStream memoryStream = new MemoryStream())
-                    {
-                        BinaryFormatter binaryFormatter = new BinaryFormatter();
-                        binaryFormatter.Serialize(memoryStream, args[0]);
-                        return System.Convert.ToBase64String(memoryStream.ToArray());
-                    }
+                    // A blob's own bytes; any other value as UTF-8 text.
+                    byte[] data = args[0] as byte[] ?? System.Text.Encoding.UTF8.GetBytes(System.Convert.ToString(args[0], System.Globalization.CultureInfo.InvariantCulture));
+                    return System.Convert.ToBase64String(data);
                 }
             }
             catch (Exception)
@@ -352,7 +374,7 @@ namespace DefaultPlugin
                         }
                         using (MemoryStream memoryStream = new MemoryStream(outputMemoryStream.ToArray()))
                         {
-                            BinaryFormatter binaryFormatter = new BinaryFormatter();
+                            BinaryFormatter binaryFormatter = new BinaryFormatter { Binder = new SQLiteValueBinder() };
                             return binaryFormatter.Deserialize(memoryStream);
                         }
                     }

@@ -106,9 +106,9 @@ namespace Theodorus
                 {
                     connection.Open();
 
-                    // Statements are split at every ';'. "select 1; select 2;" gives two
-                    // statements and one blank trailing piece, which is skipped below.
-                    var commands = queryString.Split(';');
+                    // Statements are split at each ';' that ends one. "select 1; select 2;" gives
+                    // two statements and one blank trailing piece, which is skipped below.
+                    var commands = SqlStatements.Split(queryString);
                     foreach (var commandText in commands)
                     {
                         if (commandText.Trim().Length == 0)

@@ -115,15 +115,15 @@ namespace DefaultPlugin
                 {
                     System.Xml.Linq.XElement xElement = System.Xml.Linq.XElement.Parse((string)args[0]);
                     object evaluate = System.Xml.XPath.Extensions.XPathEvaluate(xElement, (string)args[1]);
-                    var enumrator = evaluate as System.Collections.Generic.IEnumerable<object>;
-                    if (enumrator == null)
+                    var nodes = evaluate as System.Collections.Generic.IEnumerable<object>;
+                    if (nodes == null)
                     {
                         // A number, text or boolean result.
                         return evaluate;
                     }
-                    if (enumrator.Count() > 0)
+                    if (nodes.Count() > 0)
                     {
-                        return enumrator.Select(item => item.ToString())
+                        return nodes.Select(item => item.ToString())
                             .Aggregate((a, b) => a + Environment.NewLine + b);
                     }
                 }

@@ -61,19 +61,19 @@ namespace Theodorus
 
         public void AddResponse(string query, string result)
         {
-            var error = _responseTemplate.Replace("{{query}}", HttpUtility.HtmlEncode(query));
-            error = error.Replace("{{result}}", HttpUtility.HtmlEncode(result));
-            _results.Add(error);
+            var response = _responseTemplate.Replace("{{query}}", HttpUtility.HtmlEncode(query));
+            response = response.Replace("{{result}}", HttpUtility.HtmlEncode(result));
+            _results.Add(response);
         }
 
         public void AddTable(string query, DataTable table)
         {
-            var post = _tableTemplate.Replace("{{query}}", HttpUtility.HtmlEncode(query));
+            var fragment = _tableTemplate.Replace("{{query}}", HttpUtility.HtmlEncode(query));
 
             // Aggregate has no seed, so this expects at least one column. Two columns "id" and
             // "name" give "<th>id</th><th>name</th>".
             var columnNames = table.Columns.Cast<DataColumn>().Select(item => "<th>" + HttpUtility.HtmlEncode(item.ColumnName) + "</th>").Aggregate((a, b) => a + b);
-            post = post.Replace("{{coldefs}}", columnNames);
+            fragment = fragment.Replace("{{coldefs}}", columnNames);
 
             var builder = new StringBuilder();
             foreach (var row in table.Rows)
@@ -85,9 +85,9 @@ namespace Theodorus
                 builder.AppendLine("</tr>");
             }
 
-            post = post.Replace("{{data}}", builder.ToString());
+            fragment = fragment.Replace("{{data}}", builder.ToString());
 
-            _results.Add(post);
+            _results.Add(fragment);
         }
 
         public string GetResults()

@@ -174,7 +174,7 @@ namespace Theodorus
             QueryText.SelectionChanged += (sd, ex) => CommandManager.InvalidateRequerySuggested();
         }
 
-        private void ScintiallaCanCopy(object sender, CanExecuteRoutedEventArgs e)
+        private void ScintillaCanCopy(object sender, CanExecuteRoutedEventArgs e)
         {
             e.CanExecute = QueryText.Selection.Length > 0;
         }
@@ -189,17 +189,17 @@ namespace Theodorus
             QueryText.Clipboard.Cut();
         }
 
-        private void ScintiallaCanCut(object sender, CanExecuteRoutedEventArgs e)
+        private void ScintillaCanCut(object sender, CanExecuteRoutedEventArgs e)
         {
             e.CanExecute = QueryText.Selection.Length > 0;
         }
 
-        private void ScintiallaCanPaste(object sender, CanExecuteRoutedEventArgs e)
+        private void ScintillaCanPaste(object sender, CanExecuteRoutedEventArgs e)
         {
             e.CanExecute = QueryText.Clipboard.CanPaste;
         }
 
-        private void ScintillaPaset(object sender, ExecutedRoutedEventArgs e)
+        private void ScintillaPaste(object sender, ExecutedRoutedEventArgs e)
         {
             QueryText.Clipboard.Paste();
         }

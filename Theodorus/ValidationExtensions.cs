@@ -20,28 +20,28 @@ namespace Theodorus
             bool result = true;
 
             // Only locally set values are enumerated, and bindings are stored there.
-            var children = parent.GetLocalValueEnumerator();
-            while (children.MoveNext())
+            var localValues = parent.GetLocalValueEnumerator();
+            while (localValues.MoveNext())
             {
-                var child = children.Current;
-                if (BindingOperations.IsDataBound(parent, child.Property))
+                var localValue = localValues.Current;
+                if (BindingOperations.IsDataBound(parent, localValue.Property))
                 {
-                    var bindingExpression = BindingOperations.GetBinding(parent, child.Property);
+                    var binding = BindingOperations.GetBinding(parent, localValue.Property);
 
-                    if (bindingExpression != null)
+                    if (binding != null)
                     {
-                        foreach (ValidationRule rule in bindingExpression.ValidationRules)
+                        foreach (ValidationRule rule in binding.ValidationRules)
                         {
                             // The current property value is passed, not the source value, and a
                             // null culture is given to each rule.
-                            var validationResult = rule.Validate(parent.GetValue(child.Property), null);
+                            var validationResult = rule.Validate(parent.GetValue(localValue.Property), null);
 
                             if (!validationResult.IsValid)
                             {
-                                BindingExpression be = BindingOperations.GetBindingExpression(parent, child.Property);
-                                if (be != null)
+                                BindingExpression bindingExpression = BindingOperations.GetBindingExpression(parent, localValue.Property);
+                                if (bindingExpression != null)
                                 {
-                                    Validation.MarkInvalid(be, new ValidationError(rule, be, validationResult.ErrorContent, null));
+                                    Validation.MarkInvalid(bindingExpression, new ValidationError(rule, bindingExpression, validationResult.ErrorContent, null));
 
                                     result = false;
                                 }

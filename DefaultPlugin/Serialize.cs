@@ -190,7 +190,7 @@ namespace DefaultPlugin
                     using (MemoryStream inputMemoryStream = new MemoryStream((byte[])args[0]))
                     {
                         byte[] contentLength = new byte[4];
-                        inputMemoryStream.Read(contentLength, 0, 4);
+                        inputMemoryStream.Read(contentLength, 0, contentLength.Length);
                         int length = BitConverter.ToInt32(contentLength, 0);
 
                         byte[] unzippedData;
@@ -286,8 +286,7 @@ namespace DefaultPlugin
                         binaryFormatter.Serialize(memoryStream, args[0]);
 
                         System.Security.Cryptography.MD5CryptoServiceProvider md5 = new System.Security.Cryptography.MD5CryptoServiceProvider();
-                        byte[] targetData = md5.ComputeHash(memoryStream.ToArray());
-                        return targetData;
+                        return md5.ComputeHash(memoryStream.ToArray());
                     }
                 }
             }

@@ -76,12 +76,12 @@ namespace Theodorus
             fragment = fragment.Replace("{{coldefs}}", columnNames);
 
             var builder = new StringBuilder();
-            foreach (var row in table.Rows)
+            foreach (DataRow row in table.Rows)
             {
                 builder.AppendLine("<tr>");
                 // Encoding runs before the newline swap, so the inserted "<br/>" tags survive as
                 // markup while everything else in the cell is escaped.
-                builder.Append(((DataRow) row).ItemArray.Select(item => "<td>" + HttpUtility.HtmlEncode(item.ToString()).Replace(Environment.NewLine, "<br/>") + "</td>").Aggregate((a, b) => a + b));
+                builder.Append(row.ItemArray.Select(item => "<td>" + HttpUtility.HtmlEncode(item.ToString()).Replace(Environment.NewLine, "<br/>") + "</td>").Aggregate((a, b) => a + b));
                 builder.AppendLine("</tr>");
             }
 

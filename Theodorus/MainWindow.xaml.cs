@@ -99,8 +99,7 @@ namespace Theodorus
             _textRenderer.Reset();
             _htmlRenderer.Reset();
 
-            var conString = _model.ConnectionString;
-            using (var connection = new SQLiteConnection(conString))
+            using (var connection = new SQLiteConnection(_model.ConnectionString))
             {
                 try
                 {

@@ -11,8 +11,7 @@ namespace Theodorus
         {
             get
             {
-                var builder = new SQLiteConnectionStringBuilder(ConnectionString);
-                return builder.DataSource;
+                return new SQLiteConnectionStringBuilder(ConnectionString).DataSource;
             }
         }
 
